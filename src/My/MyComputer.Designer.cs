@@ -1,0 +1,21 @@
+#pragma warning disable 1591
+
+namespace cyrabex.My {
+    
+    
+    /// <summary>
+    /// MyComputer 拡張機能を実装します。
+    /// </summary>
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("MyTemplate", "10.0.0.0")]
+    [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Never)]
+    internal class MyComputer : global::Microsoft.VisualBasic.Devices.Computer {
+        
+        [global::System.Diagnostics.DebuggerHiddenAttribute()]
+        [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Never)]
+        public MyComputer() : 
+                base() {
+        }
+    }
+}
+
+#pragma warning restore 1591
