@@ -62,7 +62,6 @@ namespace cyrabex
 							if (!Versioned.IsNumeric(strParam))
 							{
 								strParamError += "\r\n最大表示行数は数値で指定して下さい。";
-								continue;
 							}
 							else
 							{
@@ -73,7 +72,6 @@ namespace cyrabex
 								if (intMaxLineNumber <= 0)
 								{
 									strParamError = strParamError + "\r\n最大表示行数(" + Convert.ToString(intMaxLineNumber) + ")が不正です。";
-									continue;
 								}
 							}
 						}

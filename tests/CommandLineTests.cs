@@ -108,6 +108,14 @@ namespace cyrabex.Tests
 			Assert.Equal(strSyntaxError + "・引数が不足しています。\n", Run(strFileA, "/m"));
 		}
 
+		[Theory]
+		[InlineData("x", "・最大表示行数は数値で指定して下さい。")]
+		[InlineData("0", "・最大表示行数(0)が不正です。")]
+		public void BadMaxLinesValueGivesOnlyItsOwnError(string strValue, string strMessage)
+		{
+			Assert.Equal(strSyntaxError + strMessage + "\n", Run("/m", strValue, strFileA));
+		}
+
 		[Fact]
 		public void SwitchPrefixesAndCaseSelectTheSameSwitch()
 		{
