@@ -143,6 +143,8 @@ namespace cyrabex
 			catch (Exception exp)
 			{
 				ProjectData.SetProjectError(exp);
+				Console.Error.WriteLine(exp.Message);
+				Environment.ExitCode = 1;
 				ProjectData.ClearProjectError();
 			}
 		}
@@ -423,9 +425,10 @@ namespace cyrabex
 						strUnReadLine = fiSource.ReadLine();
 						// A NUL character in a line is taken as a sign of binary content; unless
 						// forced, this stops output for this file and all files after it.
-						if (!isForce & strUnReadLine.IndexOf("\0") >= 0)
+						if (!isForce & strUnReadLine.IndexOf('\0') >= 0)
 						{
 							Console.WriteLine("対象ファイルはバイナリファイルの可能性があるため処理を終了します。");
+							fiSource.Close();
 							return;
 						}
 						i += 1;
@@ -457,6 +460,10 @@ namespace cyrabex
 			{
 				ProjectData.SetProjectError(exp);
 				Exception ex2 = exp;
+				if (fiSource != null)
+				{
+					fiSource.Close();
+				}
 				// The method name is added to the message so the failing step can be seen.
 				throw new Exception(ex2.Message + "\r\n" + " @ ShowFiles");
 			}

@@ -13,6 +13,8 @@ namespace cyrabex.Tests
 		private readonly string strDir = Path.Combine(Path.GetTempPath(), "cyrabex-tests-" + Guid.NewGuid().ToString("N"));
 		private readonly string strFileA;
 		private readonly string strFileB;
+		private static int intExitCode;
+		private static string strError;
 
 		public CommandLineTests()
 		{
@@ -36,13 +38,16 @@ namespace cyrabex.Tests
 			{
 				UseShellExecute = false,
 				RedirectStandardOutput = true,
+				RedirectStandardError = true,
 				StandardOutputEncoding = Encoding.UTF8,
 			};
 			psi.EnvironmentVariables["LANG"] = "C.UTF-8";
 			using (Process proc = Process.Start(psi))
 			{
 				string strOut = proc.StandardOutput.ReadToEnd();
+				strError = proc.StandardError.ReadToEnd();
 				proc.WaitForExit();
+				intExitCode = proc.ExitCode;
 				return strOut.Replace("\r\n", "\n");
 			}
 		}
@@ -64,6 +69,11 @@ namespace cyrabex.Tests
 		{
 			Assert.Equal("a1\na2\nb1\nb2\n", Run("/m", "2", strFileA, strFileB));
 			Assert.Equal("a1\na2\nb1\nb2\n", Run("--head", "2", strFileA, strFileB));
+			Assert.Equal(0, intExitCode);
+			// A value beyond the int range throws; the error goes to stderr and the exit code shows it.
+			Assert.Equal("", Run("/m", "99999999999", strFileA));
+			Assert.NotEqual("", strError);
+			Assert.Equal(1, intExitCode);
 		}
 
 		[Fact]
