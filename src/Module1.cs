@@ -428,7 +428,6 @@ namespace cyrabex
 						if (!isForce & strUnReadLine.IndexOf('\0') >= 0)
 						{
 							Console.WriteLine("対象ファイルはバイナリファイルの可能性があるため処理を終了します。");
-							fiSource.Close();
 							return;
 						}
 						i += 1;
@@ -460,12 +459,16 @@ namespace cyrabex
 			{
 				ProjectData.SetProjectError(exp);
 				Exception ex2 = exp;
+				// The method name is added to the message so the failing step can be seen.
+				throw new Exception(ex2.Message + "\r\n" + " @ ShowFiles");
+			}
+			finally
+			{
+				// Closes the reader left open by a binary stop or a failed read.
 				if (fiSource != null)
 				{
 					fiSource.Close();
 				}
-				// The method name is added to the message so the failing step can be seen.
-				throw new Exception(ex2.Message + "\r\n" + " @ ShowFiles");
 			}
 		}
 	}
