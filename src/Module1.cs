@@ -160,7 +160,7 @@ namespace cyrabex
 		public static string GetSwitch(string strParam, ref bool IsNeedParam)
 		{
 			string strRtn;
-			string strMyRtn = "";
+			string strSwitchName = "";
 			try
 			{
 				strRtn = null;
@@ -180,18 +180,18 @@ namespace cyrabex
 					}
 					return null;
 				}
-				// A switch must start with "/" or "-"; any other argument leaves strMyRtn empty.
-				if ((Operators.CompareString(strParam.Substring(0, 1), "/", false) == 0 ? 1 : 0) != 0 | (Operators.CompareString(strParam.Substring(0, 1), "-", false) == 0 ? 1 : 0) != 0)
+				// A switch must start with "/" or "-"; any other argument leaves strSwitchName empty.
+				if (Operators.CompareString(strParam.Substring(0, 1), "/", false) == 0 | Operators.CompareString(strParam.Substring(0, 1), "-", false) == 0)
 				{
 					// A lone "/" or "-" gives an empty name here and is treated as not a switch.
-					strMyRtn = strParam.Substring(1);
+					strSwitchName = strParam.Substring(1);
 					if (strParam.Length > 1)
 					{
 						// "--name" drops both dashes, so "--help", "-help" and "/help" are treated
 						// the same.
 						if (Operators.CompareString(strParam.Substring(0, 2), "--", false) == 0)
 						{
-							strMyRtn = strParam.Substring(2);
+							strSwitchName = strParam.Substring(2);
 							if (isDebug)
 							{
 								DispDebug("--で始まるオプションです。");
@@ -214,7 +214,7 @@ namespace cyrabex
 					}
 				}
 				// An empty name returns null, which makes Main check the argument as a file name.
-				if (Operators.CompareString(strMyRtn, "", false) == 0)
+				if (Operators.CompareString(strSwitchName, "", false) == 0)
 				{
 					if (isDebug)
 					{
@@ -226,63 +226,63 @@ namespace cyrabex
 				{
 					// An unrecognised name leaves strRtn null and IsNeedParam false, so Main also
 					// treats it as a file name.
-					if (Operators.CompareString(strMyRtn, "b", false) == 0)
+					if (Operators.CompareString(strSwitchName, "b", false) == 0)
 					{
 						strRtn = "binary";
 					}
-					if (Operators.CompareString(strMyRtn, "binary", false) == 0)
+					if (Operators.CompareString(strSwitchName, "binary", false) == 0)
 					{
 						strRtn = "binary";
 					}
-					if (Operators.CompareString(strMyRtn, "d", false) == 0)
+					if (Operators.CompareString(strSwitchName, "d", false) == 0)
 					{
 						strRtn = "debug";
 					}
-					if (Operators.CompareString(strMyRtn, "debug", false) == 0)
+					if (Operators.CompareString(strSwitchName, "debug", false) == 0)
 					{
 						strRtn = "debug";
 					}
-					if (Operators.CompareString(strMyRtn, "?", false) == 0)
+					if (Operators.CompareString(strSwitchName, "?", false) == 0)
 					{
 						strRtn = "help";
 					}
-					if (Operators.CompareString(strMyRtn, "h", false) == 0)
+					if (Operators.CompareString(strSwitchName, "h", false) == 0)
 					{
 						strRtn = "help";
 					}
-					if (Operators.CompareString(strMyRtn, "help", false) == 0)
+					if (Operators.CompareString(strSwitchName, "help", false) == 0)
 					{
 						strRtn = "help";
 					}
-					if (Operators.CompareString(strMyRtn, "n", false) == 0)
+					if (Operators.CompareString(strSwitchName, "n", false) == 0)
 					{
 						strRtn = "number";
 					}
-					if (Operators.CompareString(strMyRtn, "number", false) == 0)
+					if (Operators.CompareString(strSwitchName, "number", false) == 0)
 					{
 						strRtn = "number";
 					}
-					if (Operators.CompareString(strMyRtn, "m", false) == 0)
+					if (Operators.CompareString(strSwitchName, "m", false) == 0)
 					{
 						strRtn = "maxlines";
 					}
-					if (Operators.CompareString(strMyRtn, "maxlines", false) == 0)
+					if (Operators.CompareString(strSwitchName, "maxlines", false) == 0)
 					{
 						strRtn = "maxlines";
 					}
-					if (Operators.CompareString(strMyRtn, "maxlinenumber", false) == 0)
+					if (Operators.CompareString(strSwitchName, "maxlinenumber", false) == 0)
 					{
 						strRtn = "maxlines";
 					}
-					if (Operators.CompareString(strMyRtn, "head", false) == 0)
+					if (Operators.CompareString(strSwitchName, "head", false) == 0)
 					{
 						strRtn = "maxlines";
 					}
-					if (Operators.CompareString(strMyRtn, "v", false) == 0)
+					if (Operators.CompareString(strSwitchName, "v", false) == 0)
 					{
 						strRtn = "version";
 					}
-					if (Operators.CompareString(strMyRtn, "version", false) == 0)
+					if (Operators.CompareString(strSwitchName, "version", false) == 0)
 					{
 						strRtn = "version";
 					}
