@@ -360,10 +360,9 @@ namespace cyrabex
 		public static void ShowFiles(string[] strFileNames, bool isDispLineNumber, int intMaxLineNumber, bool isForce)
 		{
 			string strUnReadLine = "";
-			int p1 = 0;
+			int intFileNumber = 0;
 			int i = 0;
 			StreamReader fiSource = null;
-			string strFileName;
 			try
 			{
 				// Null when no file name was given; nothing is printed in that case.
@@ -391,17 +390,16 @@ namespace cyrabex
 						DispDebug("強制表示モードです。");
 					}
 				}
-				p1 = 0;
+				intFileNumber = 0;
 				fiSource = null;
 				i = 0;
 				strUnReadLine = "";
-				foreach (string strFileName2 in strFileNames)
+				foreach (string strFileName in strFileNames)
 				{
-					strFileName = strFileName2;
-					p1 += 1;
+					intFileNumber += 1;
 					if (isDebug)
 					{
-						DispDebug(Convert.ToString(p1) + "番目のファイル'" + strFileName + "'を表示します。");
+						DispDebug(Convert.ToString(intFileNumber) + "番目のファイル'" + strFileName + "'を表示します。");
 					}
 					try
 					{
@@ -411,7 +409,6 @@ namespace cyrabex
 					catch (Exception exp)
 					{
 						ProjectData.SetProjectError(exp);
-						Exception ex = exp;
 						Console.WriteLine("ファイル[" + strFileName + "]を開けません。終了します。");
 						ProjectData.ClearProjectError();
 						// A file that cannot be opened stops the whole run, and any files after it
@@ -458,9 +455,8 @@ namespace cyrabex
 			catch (Exception exp)
 			{
 				ProjectData.SetProjectError(exp);
-				Exception ex2 = exp;
 				// The method name is added to the message so the failing step can be seen.
-				throw new Exception(ex2.Message + "\r\n" + " @ ShowFiles");
+				throw new Exception(exp.Message + "\r\n" + " @ ShowFiles");
 			}
 			finally
 			{
