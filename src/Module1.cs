@@ -87,13 +87,13 @@ namespace cyrabex
 					{
 						if (strFileNames == null)
 						{
-							strFileNames = new string[0 + 1];
+							strFileNames = new string[1];
 						}
 						else
 						{
 							// Grows the array by one element: UBound + 1 is the current length,
 							// and the extra + 1 adds the new slot.
-							strFileNames = (string[])Utils.CopyArray((Array)strFileNames, new string[Information.UBound(strFileNames, 1) + 1 + 1]);
+							strFileNames = (string[])Utils.CopyArray(strFileNames, new string[Information.UBound(strFileNames, 1) + 1 + 1]);
 						}
 						// The new file always goes in the last slot, so files are shown in
 						// command-line order.
@@ -376,7 +376,7 @@ namespace cyrabex
 				}
 				if (isDebug)
 				{
-					DispDebug("ファイル表示処理を開始します。ファイル数は" + Convert.ToString((Information.UBound(strFileNames, 1) + 1)) + "です。");
+					DispDebug("ファイル表示処理を開始します。ファイル数は" + Convert.ToString(Information.UBound(strFileNames, 1) + 1) + "です。");
 					if (isDispLineNumber)
 					{
 						DispDebug("行番号を表示します。");
